@@ -76,7 +76,7 @@ public class KNmRmuseTests
 	{
 		object paquete = cliente.AS_GetRecords(proveedor, maximo, out filas, 0, consulta, ref parametros, ref dueno);
 		Assert.Equal("", parametros);
-		return Encoding.UTF8.GetString((byte[])paquete);
+		return Texto(paquete);
 	}
 
 	static string Texto(object paquete)
