@@ -64,12 +64,14 @@ namespace KNmRmuseBD
 		}
         
 		/// <summary>
-		/// Replaces the channel on every call and does not close the previous one.
+		/// Replaces the channel on every call and aborts the previous one.
 		/// </summary>
 		public void Set_Appserver(string valueA, string valueB)
 		{
 			g_valueA = valueA;
 			g_valueB = valueB;
+
+			if (com != null) { ((System.ServiceModel.IClientChannel)com).Abort(); }
 
 			ServiceWrapper<IKNmRmuseWCF> sw = new ServiceWrapper<IKNmRmuseWCF>(valueA, valueB);
 			com = (IKNmRmuseWCF)sw.Channel;
@@ -82,8 +84,9 @@ namespace KNmRmuseBD
 		}
 
 		/// <summary>
-		/// A connection or timeout failure reconnects and retries once; a second failure propagates
-		/// from the catch block without COM wrapping.
+		/// A connection failure reconnects and retries once; a second failure propagates from the
+		/// catch block without COM wrapping. A timeout reconnects but does not resend the delta,
+		/// which the server may already have applied, and is reported as a COMException.
 		/// </summary>
 		public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
 		{
@@ -111,11 +114,10 @@ namespace KNmRmuseBD
 				if (ls_retorno == null) { return System.DBNull.Value; } else { return ls_retorno; }
 
 			}
-			catch (System.TimeoutException)
+			catch (System.TimeoutException ex)
 			{
 				InicializaServer();
-				ls_retorno = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-				if (ls_retorno == null) { return System.DBNull.Value; } else { return ls_retorno; }
+				throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + ex.Message);
 			}
 
 			catch (Exception ex)
@@ -365,15 +367,14 @@ namespace KNmRmuseBD
 			}
 			catch (System.ServiceModel.CommunicationException ex)
 			{
-				// Connection and timeout failures do not throw here. They return 0 with the
-				// message in p_txtError, so InicializaServer, which only rejects 1, goes on
-				// without an exception.
+				// Connection and timeout failures do not throw here. They return 1, the refused
+				// login's result, with the message in p_txtError, so InicializaServer reports them.
 				p_data_out = 0;
 
 				p_txtError = ex.Message;
-				return 0;
+				return 1;
 			}
-			catch (System.TimeoutException ex) { p_data_out = 0; p_txtError = ex.Message; return 0; }
+			catch (System.TimeoutException ex) { p_data_out = 0; p_txtError = ex.Message; return 1; }
 			catch (Exception ex)
 			{
 				throw new System.Runtime.InteropServices.COMException(ex.Message);
@@ -559,8 +560,10 @@ namespace KNmRmuseBD
 
 
 		/// <summary>
-		/// Retries once after a connection or timeout failure. The retry re-casts pDataIN because
-		/// the try block's locals are out of scope in the catch.
+		/// Retries once after a connection failure. The retry re-casts pDataIN because the try
+		/// block's locals are out of scope in the catch. A timeout reconnects but does not run the
+		/// statement again, as the server may already have run it, and is reported as a
+		/// COMException.
 		/// </summary>
 		public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
 		{
@@ -598,19 +601,10 @@ namespace KNmRmuseBD
 				return retorno;
 				
 			}
-			catch (System.TimeoutException)
+			catch (System.TimeoutException ex)
 			{
 				InicializaServer();
-				object[] pData = (object[])pDataIN;
-				object[] p_data_out_1;
-
-				int retorno = com.EjecutarSQL(pData, out p_data_out_1, out pStError);
-
-				
-				pDataOUT = p_data_out_1;
-
-				return retorno;
-				
+				throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + ex.Message);
 			}
 			catch (Exception ex)
 			{

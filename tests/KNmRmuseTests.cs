@@ -199,6 +199,9 @@ public class KNmRmuseTests
 		servidor.Reiniciar();
 
 		Assert.Equal("", Leer(lectura, "REINICIO", -1, null, DBNull.Value));
+		// Mono's first call on the old channel times out: that call is reported, not sent again.
+		Assert.Throws<COMException>(() => guardado.AS_ApplyUpdates("REINICIO", Encoding.UTF8.GetBytes("1"), -1, out errores, ref dueno));
+		Assert.Throws<COMException>(() => sql.EjecutarSQL(new object[] { "INSERT INTO REINICIO VALUES (2)" }, out datos, out error));
 		Assert.Equal(DBNull.Value, guardado.AS_ApplyUpdates("REINICIO", Encoding.UTF8.GetBytes("1"), -1, out errores, ref dueno));
 		Assert.Equal(new object[] { "1" }, SQL(sql, "SELECT codigo FROM REINICIO"));
 		Assert.Contains("El tiempo de inactividad", Assert.Throws<COMException>(() => nombres.AS_GetProviderNames()).Message);
