@@ -74,7 +74,7 @@ namespace KNmRmuseBD
 			if (com != null) { ((System.ServiceModel.IClientChannel)com).Abort(); }
 
 			ServiceWrapper<IKNmRmuseWCF> sw = new ServiceWrapper<IKNmRmuseWCF>(valueA, valueB);
-			com = (IKNmRmuseWCF)sw.Channel;
+			com = sw.Channel;
 			
 		}
 
@@ -355,7 +355,7 @@ namespace KNmRmuseBD
 				object[] pData = (object[])p_data_in;
 
 				// p_data_in must be an object[]; anything else is reported as a COMException.
-				int ls_retorno = (int)com.ProgramLogin(pData, out p_data_out_1, out p_txtError); ;
+				int ls_retorno = com.ProgramLogin(pData, out p_data_out_1, out p_txtError);
 
 				p_data_out = p_data_out_1;
 
@@ -403,7 +403,7 @@ namespace KNmRmuseBD
 
 				object[] p_data_out_1;
 
-				int ls_retorno = (int)com.Generic(pData, out p_data_out_1);
+				int ls_retorno = com.Generic(pData, out p_data_out_1);
 				pDataOUT = p_data_out_1;
 
 				return ls_retorno;
@@ -430,7 +430,7 @@ namespace KNmRmuseBD
 		{
 			try
 			{
-				return (System.DateTime)com.BuscarFechaServidor();
+				return com.BuscarFechaServidor();
 			}
 
 			catch (FaultException ex)
@@ -513,8 +513,7 @@ namespace KNmRmuseBD
 			{
 				object[] pData = (object[])pDataIN;
 
-				int ls_retorno = com.GenerarRMT(pData);
-				return ls_retorno;
+				return com.GenerarRMT(pData);
 			}
 			catch (FaultException ex)
 			{
