@@ -36,8 +36,8 @@ namespace KNmRmuseBD
 		/// Kept from Set_Appserver so InicializaServer can rebuild the channel with the same
 		/// values.
 		/// </summary>
-		string g_valueA;
-		string g_valueB;
+		string g_servidor;
+		string g_puerto;
 		// variables fin
 
 		private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
@@ -54,7 +54,7 @@ namespace KNmRmuseBD
 		/// </summary>
 		private void InicializaServer()
 		{
-			Set_Appserver(g_valueA, g_valueB);
+			Set_Appserver(g_servidor, g_puerto);
 			// A login result of 1 is treated as failure and surfaced to the COM caller with the
 			// server's error text.
 			if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -64,12 +64,13 @@ namespace KNmRmuseBD
 		}
         
 		/// <summary>
-		/// Replaces the channel on every call and aborts the previous one.
+		/// Connects to the server at host valueA and port valueB. Replaces the channel on every
+		/// call and aborts the previous one.
 		/// </summary>
 		public void Set_Appserver(string valueA, string valueB)
 		{
-			g_valueA = valueA;
-			g_valueB = valueB;
+			g_servidor = valueA;
+			g_puerto = valueB;
 
 			if (com != null) { ((System.ServiceModel.IClientChannel)com).Abort(); }
 
